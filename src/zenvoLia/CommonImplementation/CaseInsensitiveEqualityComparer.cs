@@ -1,0 +1,18 @@
+using System;
+using System.Collections;
+
+namespace ZenvoLia {
+	/// <summary>
+	/// This class represents an IEqualityComparer object that supports
+	/// case-insensitive string lookups.
+	/// </summary>
+	internal class CaseInsensitiveEqualityComparer : IEqualityComparer {
+		bool IEqualityComparer.Equals(Object x, Object y) {
+			return (((string)x).Equals((string)y, StringComparison.OrdinalIgnoreCase));
+		}
+
+		int IEqualityComparer.GetHashCode(Object obj) {
+			return ((string)obj).ToLower().GetHashCode();
+		}
+	}
+}
