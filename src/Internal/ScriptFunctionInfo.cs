@@ -53,7 +53,7 @@ namespace ZenvoLia.Internal
 					Token tkType = parser.GetToken();
 					Token tkFuncName = parser.GetToken();
 
-					if (tkFuncName.TokenType != TokenTypeEnum.Identifier)
+					if (tkFuncName.TokenType != TokenTypeEnum.Unknown)
 						throw new ScriptEvaluatorException("Function is missing a return type.", tkFunction.Position, parser.IdentifyScriptPosition(tkFunction.Position));
 
 					Token openBracket = parser.GetToken();

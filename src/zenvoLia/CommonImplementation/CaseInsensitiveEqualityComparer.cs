@@ -6,6 +6,7 @@ namespace ZenvoLia {
 	/// This class represents an IEqualityComparer object that supports
 	/// case-insensitive string lookups.
 	/// </summary>
+	[Serializable]
 	internal class CaseInsensitiveEqualityComparer : IEqualityComparer {
 		bool IEqualityComparer.Equals(Object x, Object y) {
 			return (((string)x).Equals((string)y, StringComparison.OrdinalIgnoreCase));

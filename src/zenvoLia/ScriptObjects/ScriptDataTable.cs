@@ -22,7 +22,7 @@ namespace ZenvoLia
         [ScriptObjectMethod("Get Required Field String", "Retrieves a value from the DataTable at the specified row and column as a String.")]
         public ScriptString GetFieldString(ScriptNumber rowNum, ScriptString colName)
         {
-            return new ScriptString(Convert.ToString(_dataTable.Rows[rowNum][colName]));
+            return new ScriptString(Convert.ToString(_dataTable.Rows[(int)rowNum][colName]));
         }
 
         [ScriptObjectMethodParameter("columnName", "The name of the column.")]
@@ -31,7 +31,7 @@ namespace ZenvoLia
         [ScriptObjectMethod("Get Field String", "Retrieves a value from the DataTable at the specified row and column as a String. If the value is null, then the specified default value is returned.")]
         public ScriptString GetFieldString(ScriptNumber rowNum, ScriptString colName, ScriptString defaultValue)
         {
-            object value = _dataTable.Rows[rowNum][colName];
+            object value = _dataTable.Rows[(int)rowNum][colName];
             if (value is DBNull)
                 return defaultValue;
             else
@@ -43,7 +43,7 @@ namespace ZenvoLia
         [ScriptObjectMethodParameter("rowNumber", "The row number")]
         public ScriptNumber GetFieldNumber(ScriptNumber rowNum, ScriptString colName)
         {
-            return new ScriptNumber(Convert.ToDouble(_dataTable.Rows[rowNum][colName]));
+            return new ScriptNumber(Convert.ToDouble(_dataTable.Rows[(int)rowNum][colName]));
         }
 
         [ScriptObjectMethodParameter("rowNumber", "The row number")]
@@ -52,14 +52,14 @@ namespace ZenvoLia
         [ScriptObjectMethod("Get Field Number", "Retrieves a value from the DataTable at the specified row and column as a Number. If the value is null, then the specified default value is returned.")]
         public ScriptNumber GetFieldNumber(ScriptNumber rowNum, ScriptString colName, ScriptNumber defaultValue)
         {
-            object value = _dataTable.Rows[rowNum][colName];
+            object value = _dataTable.Rows[(int)rowNum][colName];
             if (value is DBNull)
                 return defaultValue;
             else
                 return new ScriptNumber(Convert.ToDouble(value));
         }
 
-        [ScriptObjectMethod("Row Count", "Gets the number of rows in the DataTable.")]
+        [ScriptObjectProperty("Row Count", "Gets the number of rows in the DataTable.")]
         public ScriptNumber RowCount
         {
             get { return new ScriptNumber(_dataTable.Rows.Count); }

@@ -56,14 +56,14 @@ namespace ZenvoLia
         {
             string[] keys = new string[_dictionary.Count];
             _dictionary.Keys.CopyTo(keys, 0);
-            return new ScriptString(keys[index]);
+            return new ScriptString(keys[(int)index]);
         }
 
         [ScriptObjectMethodParameter("value", "The value of the entry to add.")]
 	    [ScriptObjectMethod("Add value", "Adds an entry with the specified value into the dictionary with the lowest available index.")]
 		public void Add(ScriptString value)
 		{
-			_dictionary.Add(((string)value).GetHashCode(), value);
+			_dictionary.Add(((string)value).GetHashCode().ToString(), value);
 		}
 
 	    [ScriptObjectMethodParameter("value", "The value of the entry to add.")]
@@ -80,7 +80,7 @@ namespace ZenvoLia
 	    [ScriptObjectMethod("Insert", "Inserts a new entry into the dictionary with the specified key and value at the specified index.")]
 		public void Insert(ScriptNumber index, ScriptString key, IScriptObject value)
 		{
-			_dictionary.Insert(index, (string)key, value);
+			_dictionary.Insert((int)index, (string)key, value);
 		}
 
         [ScriptObjectMethod("Contains", "Determines whether the dictionary contains the specified key.")]
@@ -101,7 +101,7 @@ namespace ZenvoLia
         [ScriptObjectMethodParameter("index", "The zero-based index of the entry to remove.")]
         public void RemoveAt(ScriptNumber index)
         {
-            _dictionary.RemoveAt(index);
+            _dictionary.RemoveAt((int)index);
         }
 
         [ScriptObjectMethod("Clear", "Removes all elements from the dictionary.")]

@@ -19,7 +19,7 @@ namespace ZenvoLia
         [ScriptObjectConstructorParameter("Width", "A number.")]
         public ScriptImage(ScriptNumber width, ScriptNumber height)
 		{
-			using (var bmp = new System.Drawing.Bitmap(width, height))
+			using (var bmp = new System.Drawing.Bitmap((int)width, (int)height))
 			{
 				using (var ms = new MemoryStream())
 				{
