@@ -1483,7 +1483,7 @@ namespace ZenvoLia
                     }
 
                     GetToken();
-                    if (_token.TokenType != Internal.TokenTypeEnum.Unknown) {
+                    if (_token.TokenType != Internal.TokenTypeEnum.Unknown && _token.TokenType != Internal.TokenTypeEnum.Identifier) {
                         throw new ScriptEvaluatorException("Missing exception identifier in 'catch' statement.", _token.Position, _parser.IdentifyScriptPosition(_token.Position));
                     }
                     string exceptionVariable = _token.TokenString;

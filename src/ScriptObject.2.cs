@@ -182,7 +182,7 @@ namespace ZenvoLia
       PropertyInfo info = null;
 
       /// search the type and its base types
-      for (Type t = o.GetType(); (info == null) && (t != typeof(MarshalByRefObject)); info = t.GetProperty(propertyName, BindingFlags.IgnoreCase | BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public), t = t.BaseType) { }
+      for (Type t = o.GetType(); (info == null) && (t != null) && (t != typeof(MarshalByRefObject)); info = t.GetProperty(propertyName, BindingFlags.IgnoreCase | BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public), t = t.BaseType) { }
 
       if (info == null)
       {
@@ -802,7 +802,7 @@ namespace ZenvoLia
       PropertyInfo info = null;
 
       /// search the type and its base types
-      for (Type t = o.GetType(); (info == null) && (t != typeof(MarshalByRefObject)); info = t.GetProperty(propertyName, BindingFlags.IgnoreCase | BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public), t = t.BaseType) { }
+      for (Type t = o.GetType(); (info == null) && (t != null) && (t != typeof(MarshalByRefObject)); info = t.GetProperty(propertyName, BindingFlags.IgnoreCase | BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public), t = t.BaseType) { }
 
       if (info == null)
       {

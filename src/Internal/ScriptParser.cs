@@ -132,7 +132,11 @@ namespace ZenvoLia.Internal
 					case "NULL":
 						return new Token(null, TokenTypeEnum.EvaluatedExpression, start, word);
 				}
-				if (Array.IndexOf(_keywords, word.ToUpper()) != -1)
+				// a member name such as the String method End is no keyword
+				int before = start.PositionInScript - 1;
+				while (before >= 0 && char.IsWhiteSpace(_script[before]))
+					before--;
+				if (Array.IndexOf(_keywords, word.ToUpper()) != -1 && (before < 0 || _script[before] != '.'))
 					return new Token(null, TokenTypeEnum.Keyword, start, word);
 
 				return new Token(word, null, TokenTypeEnum.Unknown, start, word);

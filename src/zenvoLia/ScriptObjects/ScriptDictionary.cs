@@ -123,7 +123,7 @@ namespace ZenvoLia
 
         public override string ToString()
         {
-            return "Count = " + Count;
+            return "Count = " + _dictionary.Count;
         }
 
         protected ScriptDictionary(SerializationInfo info, StreamingContext context)
