@@ -188,11 +188,13 @@ namespace ZenvoLia
 
 		protected ScriptRegEx(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) {
 			if (info == null) throw new System.ArgumentNullException("info");
-			this._regEx = (System.Text.RegularExpressions.Regex) info.GetValue("r", typeof(System.Text.RegularExpressions.Regex));
+			this._regEx = new Regex(info.GetString("r"), (RegexOptions)info.GetInt32("o"));
 		}
 
 		public void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) {
-			info.AddValue("r", _regEx, typeof(System.Text.RegularExpressions.Regex));
+			// Mono's Regex is not serializable: keep its pattern and options
+			info.AddValue("r", _regEx.ToString());
+			info.AddValue("o", (int)_regEx.Options);
 		}
 	}
 }
