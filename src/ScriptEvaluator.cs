@@ -279,16 +279,16 @@ namespace ZenvoLia
                     result = blockToken.ScriptObj;
                     break;
                 } catch (Internal.ScriptEvaluatorBreakStatementException breakEx) {
-                    throw new ScriptEvaluatorException("No enclosing loop out of which to break or continue.", breakEx.Position, null);
+                    throw new ScriptEvaluatorException("No enclosing loop out of which to break or continue.", breakEx.Position, parser.IdentifyScriptPosition(breakEx.Position));
                 } catch (Internal.ScriptEvaluatorContinueStatementException conEx) {
-                    throw new ScriptEvaluatorException("No enclosing loop out of which to break or continue.", conEx.Position, null);
+                    throw new ScriptEvaluatorException("No enclosing loop out of which to break or continue.", conEx.Position, parser.IdentifyScriptPosition(conEx.Position));
                 } catch (Internal.ScriptEvaluatorReturnStatementException retEx) {
                     result = retEx.ReturnValue;
                     break;
                 } catch (Internal.ScriptEvaluatorGotoStatementException gEx) {
                     _parser.Position = findLabel(gEx.GotoLabel);
                     if (_parser.Position.IsEmpty) {
-                        throw new ScriptEvaluatorException("Could not find label '" + gEx.GotoLabel + "'", gEx.Position, null);
+                        throw new ScriptEvaluatorException("Could not find label '" + gEx.GotoLabel + "'", gEx.Position, parser.IdentifyScriptPosition(gEx.Position));
                     }
                     GetToken(); // goto label name
                     continue;
@@ -499,7 +499,7 @@ namespace ZenvoLia
             Internal.Token lastToken = _token;
             GetToken();
             while (!_token.IsEndOfScript) {
-                if (lastToken.TokenType == Internal.TokenTypeEnum.Unknown && _token.TokenString == ":") {
+                if (lastToken.TokenType == Internal.TokenTypeEnum.Unknown && _token.TokenString == ":" && lastToken.TokenString.Equals(labelName, StringComparison.OrdinalIgnoreCase)) {
                     ScriptPosition label = _parser.Position;
                     _parser.Position = position;
                     _token = token;
@@ -1737,9 +1737,10 @@ namespace ZenvoLia
                             throw new ScriptEvaluatorException(string.Format("Invalid 'goto' label '{0}'.", _token.TokenString), _token.Position, _parser.IdentifyScriptPosition(_token.Position));
                         }
 
+                        Internal.Token gotoLabel = _token;
                         GetToken();
                         ensureEndOfStatement();
-                        throw new Internal.ScriptEvaluatorGotoStatementException(_token.TokenString, firstToken.Position);
+                        throw new Internal.ScriptEvaluatorGotoStatementException(gotoLabel.TokenString, firstToken.Position);
 
                     case "THROW":
                         Internal.Token token = variableAssignment();
