@@ -17,6 +17,7 @@ namespace ZenvoLia.Internal
 
 		private string _script;
 		private int _position;
+		private bool _afterDot; // the last token read was the member access "."
 
 		public ScriptParser(string script)
 			: this(script, ScriptPosition.Empty)
@@ -37,7 +38,7 @@ namespace ZenvoLia.Internal
 		public ScriptPosition Position
 		{
 			get { return new ScriptPosition(_position); }
-			set { _position = value.PositionInScript; }
+			set { _position = value.PositionInScript; _afterDot = false; }
 		}
 
 		public string Substring(ScriptPosition from, ScriptPosition to)
@@ -76,12 +77,21 @@ namespace ZenvoLia.Internal
 		public Token PeekToken()
 		{
 			int position = _position;
+			bool afterDot = _afterDot;
 			Token token = GetToken();
 			_position = position;
+			_afterDot = afterDot;
 			return token;
 		}
 
 		public Token GetToken()
+		{
+			Token token = readToken();
+			_afterDot = token.TokenType == TokenTypeEnum.Operator && token.TokenString == ".";
+			return token;
+		}
+
+		private Token readToken()
 		{
 			skipWhitespaceAndComments();
 
@@ -133,10 +143,7 @@ namespace ZenvoLia.Internal
 						return new Token(null, TokenTypeEnum.EvaluatedExpression, start, word);
 				}
 				// a member name such as the String method End is no keyword
-				int before = start.PositionInScript - 1;
-				while (before >= 0 && char.IsWhiteSpace(_script[before]))
-					before--;
-				if (Array.IndexOf(_keywords, word.ToUpper()) != -1 && (before < 0 || _script[before] != '.'))
+				if (!_afterDot && Array.IndexOf(_keywords, word.ToUpper()) != -1)
 					return new Token(null, TokenTypeEnum.Keyword, start, word);
 
 				return new Token(word, null, TokenTypeEnum.Unknown, start, word);

@@ -30,6 +30,7 @@ namespace ZenvoLia.Tests
             Assert.True(Run("s=null; return (s==null);").ToPrimitiveBoolean());
             Assert.False(Run("a1=null; a2=5; return (a1==a2);").ToPrimitiveBoolean());
             Assert.Null(ScriptEvaluator.EvaluateNow("  // this is a comment\r\n  "));
+            Assert.Equal(1, Run("// a comment ends here.\r\nif (true) x = 1; x;").ToPrimitiveDouble());
         }
 
         [Fact]
