@@ -28,6 +28,9 @@ namespace ZenvoLia.Internal
 
 		public void UnregisterAll()
 		{
+			if (_leases.Count == 0)
+				return;
+
 			foreach (ILease lease in _leases)
 			{
 				try
