@@ -27,7 +27,7 @@ namespace ZenvoLia.Tests
             Assert.Equal("true,true,false", text("s=\"Hello World\"; a = new Array(); a.Add(s.Contains(\"lo W\")); a.Add(s.StartsWith(\"Hell\")); a.Add(s.EndsWith(\"x\")); a;"));
             Assert.Equal("HELLO WORLD|hello world|x", text("s=\"Hello World\"; s.ToUpper() + \"|\" + s.ToLower() + \"|\" + \"  x  \".Trim();"));
             Assert.Equal("Hello, World|Hello|World", text("s=\"Hello World\"; s.Insert(5, \",\") + \"|\" + s.Remove(5) + \"|\" + s.Remove(0, 6);"));
-            Assert.Equal("Hel|rld|World|Hello|Hello World|Hello World Foo", text("s=\"Hello World\"; s.Start(3) + \"|\" + s.End(3) + \"|\" + s.RemoveStart(6) + \"|\" + s.RemoveEnd(6) + \"|\" + \"hello world\".ToTitleCase() + \"|\" + \"HelloWorldFoo\".ToFriendlyName();"));
+            Assert.Equal("Hel|rld|World|Hello|Hello World|Hello World Foo|Hello World", text("s=\"Hello World\"; s.Start(3) + \"|\" + s.End(3) + \"|\" + s.RemoveStart(6) + \"|\" + s.RemoveEnd(6) + \"|\" + \"hello world\".ToTitleCase() + \"|\" + \"HelloWorldFoo\".ToFriendlyName() + \"|\" + s.ToFriendlyName();"));
             Assert.Equal("a12", text("\"a\" + 1 + 2;"));
         }
 

@@ -702,7 +702,7 @@ namespace ZenvoLia {
 				char c = s[i];
 				char? n = (i < s.Length - 1) ? s[i + 1] : (char?)null; //look foward
 
-				if (lastc != null && char.IsUpper(c) && (char.IsLower(lastc.Value) || (lastc != null && n != null && char.IsLower(n.Value)))) { //if the current character is upper case and follows or precedes a lower case character
+				if (lastc != null && char.IsUpper(c) && !char.IsWhiteSpace(lastc.Value) && (char.IsLower(lastc.Value) || (lastc != null && n != null && char.IsLower(n.Value)))) { //if the current character is upper case and follows or precedes a lower case character
 					sb.Append(" ").Append(c);
 				}
 				else {
