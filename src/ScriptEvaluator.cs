@@ -1459,6 +1459,7 @@ namespace ZenvoLia
 
                 ScriptPosition positionOfTryOpenBrace = _token.Position;
                 Exception tryException = null;
+                Exception catchException = null;
                 try {
                     firstToken = evaluateBlock();
                 } catch (Exception ex) {
@@ -1507,8 +1508,15 @@ namespace ZenvoLia
                         }
 
                         _variables[exceptionVariable] = new ScriptException(tryException);
+                        ScriptPosition positionOfCatchOpenBrace = _token.Position;
                         try {
                             firstToken = evaluateBlock();
+                        } catch (Exception ex) {
+                            // the finally block still runs
+                            catchException = ex;
+                            _parser.Position = positionOfCatchOpenBrace;
+                            GetToken();
+                            skipBlock();
                         } finally {
                             _variables.Remove(exceptionVariable);
                             if (origExceptionExists) {
@@ -1534,6 +1542,10 @@ namespace ZenvoLia
 
                 if (!catchFound && !finallyFound) {
                     throw new ScriptEvaluatorException("Missing 'catch' or 'finally' statement after 'try' block.", _token.Position, _parser.IdentifyScriptPosition(_token.Position));
+                }
+
+                if (catchException != null) {
+                    throw catchException;
                 }
 
                 if (tryException is Internal.ScriptEvalutatorJumpStatementException) {

@@ -87,8 +87,9 @@ namespace ZenvoLia.Tests
             Assert.Contains("xxxxx", v["msg"].ToPrimitiveString());
             Assert.Equal(1, v["ex"].ToPrimitiveDouble());
             Assert.Equal(3, v["y"].ToPrimitiveDouble());
-            Run("try { try { throw new Exception(\"inner\"); } catch (e) { throw e; } } catch (e) { msg=e.message; }", v);
+            Run("try { try { throw new Exception(\"inner\"); } catch (e) { throw e; } finally { f = 1; } f = 2; } catch (e) { msg=e.message; }", v);
             Assert.StartsWith("inner", v["msg"].ToPrimitiveString());
+            Assert.Equal(1, v["f"].ToPrimitiveDouble());
         }
 
         [Fact]
