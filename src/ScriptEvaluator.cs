@@ -273,9 +273,10 @@ namespace ZenvoLia
             _scriptObjectSponsorManager = new Internal.SponsorshipManager();
 
             IScriptObject result;
+            bool afterLabel = false;
             while (true) {
                 try {
-                    Internal.Token blockToken = evaluateBlock();
+                    Internal.Token blockToken = evaluateBlock(afterLabel);
                     result = blockToken.ScriptObj;
                     break;
                 } catch (Internal.ScriptEvaluatorBreakStatementException breakEx) {
@@ -291,6 +292,7 @@ namespace ZenvoLia
                         throw new ScriptEvaluatorException("Could not find label '" + gEx.GotoLabel + "'", gEx.Position, parser.IdentifyScriptPosition(gEx.Position));
                     }
                     GetToken(); // goto label name
+                    afterLabel = true;
                     continue;
                 } catch (Internal.ScriptEvaluatorEndStatementException) {
                     throw;
@@ -309,9 +311,9 @@ namespace ZenvoLia
             return result;
         }
 
-        Internal.Token evaluateBlock() {
+        Internal.Token evaluateBlock(bool afterLabel = false) {
 
-            bool isTopLevelBlock = false;
+            bool isTopLevelBlock = afterLabel;
             if (_parser.Position.PositionInScript == 0) {
                 isTopLevelBlock = true;
             }
@@ -358,7 +360,7 @@ namespace ZenvoLia
 
                     GetToken();
 
-                } while (!_token.IsEndOfScript && (!startsWithCurlyBrace || (_token.TokenType != Internal.TokenTypeEnum.Operator || _token.TokenString != "}")));
+                } while (!_token.IsEndOfScript && (!(startsWithCurlyBrace || afterLabel) || (_token.TokenType != Internal.TokenTypeEnum.Operator || _token.TokenString != "}")));
 
                 if (startsWithCurlyBrace && (_token.TokenType != Internal.TokenTypeEnum.Operator || _token.TokenString != "}")) {
                     throw new ScriptEvaluatorException("Missing matching }.", startOfBlock, _parser.IdentifyScriptPosition(startOfBlock));

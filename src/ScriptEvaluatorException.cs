@@ -3,13 +3,14 @@ using System;
 namespace ZenvoLia
 {
     /// <summary>
-    /// Thrown when a script can not be evaluated.  The message says what went wrong and where.
+    /// Thrown when a script can not be evaluated.  The message says what went wrong, Where says where.
     /// </summary>
     public class ScriptEvaluatorException : Exception
     {
         public ScriptEvaluatorException(string message)
             : base(message)
         {
+            Position = ScriptPosition.Empty;
         }
 
         public ScriptEvaluatorException(string message, ScriptPosition position, string where)
@@ -18,9 +19,21 @@ namespace ZenvoLia
         }
 
         public ScriptEvaluatorException(string message, ScriptPosition position, string where, Exception innerException)
-            : base(message + (where == null ? "" : " (" + where + ")") + (innerException == null ? "" : " " + innerException.GetBaseException().Message), innerException)
+            : base(message + (innerException == null ? "" : " " + innerException.GetBaseException().Message), innerException)
         {
+            Position = position;
+            Where = where;
         }
+
+        /// <summary>
+        /// The place in the script where the error happened.
+        /// </summary>
+        public ScriptPosition Position { get; private set; }
+
+        /// <summary>
+        /// The place as text ("line L, column C"), or null when there is none.
+        /// </summary>
+        public string Where { get; private set; }
 
         public ScriptEvaluatorException(ScriptObjectInvokeResult result, string objectName, string memberName, ScriptPosition position, string where)
             : this(describe(result, objectName, memberName, null), position, where)

@@ -28,7 +28,7 @@ namespace RunScript
             }
             catch (ScriptEvaluatorException ex)
             {
-                Console.Error.WriteLine(ex.Message);
+                Console.Error.WriteLine(ex.Where == null ? ex.Message : ex.Message + " (" + ex.Where + ")");
                 return 1;
             }
         }

@@ -65,6 +65,13 @@ namespace ZenvoLia.Tests
             Assert.Equal(2, v["x"].ToPrimitiveDouble());
             Run("x = 0; goto b; a: x = 1; b: x = x + 10;", v);
             Assert.Equal(10, v["x"].ToPrimitiveDouble());
+            Assert.Equal(4, Run("count = 0; again: count++; if (count < 4) goto again; return count;").ToPrimitiveDouble());
+            Assert.Equal(5, Run("goto skip; x = 1; skip: y = 2; z = 3; return y + z;", v).ToPrimitiveDouble());
+            Assert.Equal(10, v["x"].ToPrimitiveDouble());
+            Assert.Equal(10, Run("function Number countTo(Number limit) { k = 0; top: k = k + 1; if (k < limit) goto top; return k * 2; } return countTo(5);").ToPrimitiveDouble());
+            ScriptEvaluatorException ex = Assert.Throws<ScriptEvaluatorException>(() => Run("x = 1;\r\n  goto nowhere;"));
+            Assert.Equal("Could not find label 'nowhere'", ex.Message);
+            Assert.Equal("line 2, column 3", ex.Where);
         }
 
         [Fact]
@@ -88,7 +95,7 @@ namespace ZenvoLia.Tests
             Assert.Equal(1, v["ex"].ToPrimitiveDouble());
             Assert.Equal(3, v["y"].ToPrimitiveDouble());
             Run("try { try { throw new Exception(\"inner\"); } catch (e) { throw e; } finally { f = 1; } f = 2; } catch (e) { msg=e.message; }", v);
-            Assert.StartsWith("inner", v["msg"].ToPrimitiveString());
+            Assert.Equal("inner", v["msg"].ToPrimitiveString());
             Assert.Equal(1, v["f"].ToPrimitiveDouble());
         }
 
@@ -136,7 +143,6 @@ namespace ZenvoLia.Tests
         [InlineData("try { x=1xx } finally { y = 2; }", "; expected")]
         [InlineData("try { x=1xx } catch (ex) { y=2xx; }", "; expected")]
         [InlineData("Math.Abs(null);", "error")]
-        [InlineData("x = 1;\r\n  goto nowhere;", "'nowhere' (line 2, column 3)")]
         [InlineData("y = 1 + z;", "'z' does not exist")]
         [InlineData("s = \"open;", "Missing closing")]
         [InlineData("x = 1 # 2;", "Unexpected character")]
@@ -146,9 +152,10 @@ namespace ZenvoLia.Tests
         [InlineData("throw 5;", "type Exception")]
         public void ErrorsNameTheProblemAndItsPlace(string script, string expected)
         {
-            string message = Fails(script);
-            Assert.Contains(expected, message);
-            Assert.Contains("line", message);
+            ScriptEvaluatorException ex = Assert.Throws<ScriptEvaluatorException>(() => Run(script));
+            Assert.Contains(expected, ex.Message);
+            Assert.DoesNotContain("(line", ex.Message);
+            Assert.Matches(@"^line \d+, column \d+$", ex.Where);
         }
     }
 }

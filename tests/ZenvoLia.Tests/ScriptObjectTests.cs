@@ -92,7 +92,7 @@ namespace ZenvoLia.Tests
         public void Exception()
         {
             Assert.Equal("boom", text("e = new Exception(\"boom\"); e.Message;"));
-            Assert.StartsWith("boom", text("try { throw new Exception(\"boom\"); } catch (ex) { m = ex.Message; } m;"));
+            Assert.Equal("boom", text("try { throw new Exception(\"boom\"); } catch (ex) { m = ex.Message; } m;"));
         }
 
         [Fact]
