@@ -651,6 +651,8 @@ namespace ZenvoLia
 		[ScriptObjectMethodParameter( "Value", "The item to add to the array." )]
 		public ScriptNumber Add( IScriptObject value )
 		{
+			if ( !_isWriteable )
+				throw new Exception( "The array elements are read only." );
 			int insertPosition = _highestIndex + 1;
 			SetItemInternal( insertPosition, value );
 			return new ScriptNumber( (double)insertPosition );
@@ -662,6 +664,8 @@ namespace ZenvoLia
 		[ScriptObjectMethod( "Clear", "Removes all items from the array." )]
 		public void Clear()
 		{
+			if ( !_isWriteable )
+				throw new Exception( "The array elements are read only." );
 			_list.Clear();
 			_lowestIndex = -1;
 			_highestIndex = -1;
@@ -726,7 +730,9 @@ namespace ZenvoLia
 		/// <param name="value">The item to insert into the array.</param>
 		public void Insert( int index, IScriptObject value )
 		{
-			ensureCapacity( index );
+			if ( !_isWriteable )
+				throw new Exception( "The array elements are read only." );
+			ensureCapacity( index - 1 );
 			_list.Insert( index, value );
 			if ( _lowestIndex == -1 || index < _lowestIndex )
 				_lowestIndex = index;
@@ -734,7 +740,7 @@ namespace ZenvoLia
 				_highestIndex = index;
 			else
 			{
-				if ( index < _highestIndex )
+				if ( index <= _highestIndex )
 					_highestIndex++;
 			}
 		}
@@ -760,7 +766,10 @@ namespace ZenvoLia
 		[ScriptObjectMethod( "Remove", "Removes the first occurrence of a specific object from the array." )]
 		public void Remove( IScriptObject value )
 		{
-			_list.Remove( value );
+			if ( !_isWriteable )
+				throw new Exception( "The array elements are read only." );
+			if ( !_list.Remove( value ) )
+				return;
 			if ( _list.Count == 0 )
 			{
 				_highestIndex = -1;
@@ -778,6 +787,8 @@ namespace ZenvoLia
 		/// <param name="index">The zero-based index of the item to remove.</param>
 		public void RemoveAt( int index )
 		{
+			if ( !_isWriteable )
+				throw new Exception( "The array elements are read only." );
 			_list.RemoveAt( index );
 			if ( _list.Count == 0 )
 			{
@@ -931,6 +942,7 @@ namespace ZenvoLia
 			_isWriteable = info.GetBoolean( "w" );
 			_highestIndex = info.GetInt32( "hi" );
 			_lowestIndex = info.GetInt32( "lo" );
+			_allowSettingOutOfRangeIndexes = info.GetBoolean( "a" );
 			_list = (List< IScriptObject >)info.GetValue( "l", typeof( List< IScriptObject > ) );
 		}
 
@@ -940,6 +952,7 @@ namespace ZenvoLia
 			info.AddValue( "w", _isWriteable );
 			info.AddValue( "hi", _highestIndex );
 			info.AddValue( "lo", _lowestIndex );
+			info.AddValue( "a", _allowSettingOutOfRangeIndexes );
 			info.AddValue( "l", _list, typeof( List< IScriptObject > ) );
 		}
 	}

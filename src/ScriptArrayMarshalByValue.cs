@@ -352,6 +352,10 @@ namespace ZenvoLia
         [ScriptObjectMethodParameter("Value", "The item to add to the array.")]
         public ScriptNumber Add(IScriptObject value)
         {
+            if (!_isWriteable)
+            {
+                throw new Exception("The array elements are read only.");
+            }
             int index = this._highestIndex+1;
             this.SetItemInternal(index, value);
             return new ScriptNumber(index);
@@ -360,6 +364,10 @@ namespace ZenvoLia
         [ScriptObjectMethod("Clear", "Removes all items from the array.")]
         public void Clear()
         {
+            if (!_isWriteable)
+            {
+                throw new Exception("The array elements are read only.");
+            }
             _list.Clear();
             _lowestIndex = -1;
             _highestIndex = -1;
@@ -401,6 +409,10 @@ namespace ZenvoLia
 
         public void Insert(int index, IScriptObject value)
         {
+            if (!_isWriteable)
+            {
+                throw new Exception("The array elements are read only.");
+            }
             ensureCapacity(index-1);
             _list.Insert(index, value);
             if (_lowestIndex == -1 || index < _lowestIndex)
@@ -429,6 +441,10 @@ namespace ZenvoLia
         [ScriptObjectMethodParameter("Value", "The object to remove from the array.")]
         public void Remove(IScriptObject value)
         {
+            if (!_isWriteable)
+            {
+                throw new Exception("The array elements are read only.");
+            }
             if (!this._list.Remove(value))
             {
                 return;
@@ -446,6 +462,10 @@ namespace ZenvoLia
 
         public void RemoveAt(int index)
         {
+            if (!_isWriteable)
+            {
+                throw new Exception("The array elements are read only.");
+            }
             this._list.RemoveAt(index);
             if (_highestIndex == _lowestIndex)
             {
@@ -570,6 +590,7 @@ namespace ZenvoLia
             _isWriteable = info.GetBoolean("w");
             _highestIndex = info.GetInt32("hi");
             _lowestIndex = info.GetInt32("lo");
+            _allowSettingOutOfRangeIndexes = info.GetBoolean("a");
             _list = (List<IScriptObject>)info.GetValue("l", typeof(List<IScriptObject>));
         }
 
@@ -579,6 +600,7 @@ namespace ZenvoLia
             info.AddValue("w", _isWriteable);
             info.AddValue("hi", _highestIndex);
             info.AddValue("lo", _lowestIndex);
+            info.AddValue("a", _allowSettingOutOfRangeIndexes);
             info.AddValue("l", _list, typeof(List<IScriptObject>));
         }
         #endregion

@@ -595,13 +595,20 @@ namespace ZenvoLia
                                 {
                                     throw new FormatException("The " + pi.Name + " ScriptObjectProperty attribute's scriptBuilderText parameter has an invalid format, nested '{'.");
                                 }
-                            }
 
-                            // Save the current open bracket location
-                            currentOpenBracketIx = i;
+                                // Save the current open bracket location
+                                currentOpenBracketIx = i;
+                            }
                         }
                         else if (scriptBuilderText[i] == '}')
                         {
+                            if (i < scriptBuilderText.Length - 1 && scriptBuilderText[i + 1] == '}')
+                            {
+                                // We are dealing with an escaped curly bracket, so move on to the next character
+                                ++i;
+                                continue;
+                            }
+
                             if (currentOpenBracketIx == -1)
                             {
                                 throw new FormatException("The " + pi.Name + " ScriptObjectProperty attribute's scriptBuilderText parameter has an invalid format, missing '{'.");

@@ -28,6 +28,7 @@ namespace ZenvoLia
 		public ScriptByteArray( ScriptNumber length )
 		{
 			_data = new byte[(int)length];
+			_hash = new ScriptByteArray( _data ).PrimitiveDataHash;
 		}
 		
 		/// <summary>
@@ -97,6 +98,7 @@ namespace ZenvoLia
 				byte[] copy = new byte[(int)value];
 				Array.Copy( _data, copy, Math.Min( (int)value, _data.Length ) );
 				_data = copy;
+				_hash = new ScriptByteArray( _data ).PrimitiveDataHash;
 			}
 		}
 		
@@ -136,6 +138,7 @@ namespace ZenvoLia
 				throw new ArgumentOutOfRangeException( "value", "The value must be from 0 to 255." );
 				
 			_data.SetValue( (byte)(int)value, (int)index );
+			_hash = new ScriptByteArray( _data ).PrimitiveDataHash;
 		}
 		
 		/// <summary>

@@ -760,7 +760,6 @@ namespace ZenvoLia
 
         Internal.Token logicalAnd() {
             Internal.Token left = bitwiseInclusiveOr();
-            bool leftIsBool = false;
 
             while (_token.TokenType == Internal.TokenTypeEnum.Operator && _token.TokenString == "&&") {
 
@@ -771,16 +770,24 @@ namespace ZenvoLia
 
                 if (left.ScriptObj is ScriptBoolean) {
                     // short-circuit
-                    if (leftIsBool && !((ScriptBoolean)left.ScriptObj).ToPrimitiveBoolean()) {
+                    if (!((ScriptBoolean)left.ScriptObj).ToPrimitiveBoolean()) {
                         while (_token.TokenType == Internal.TokenTypeEnum.Operator && _token.TokenString == "&&") {
                             GetToken();
-                            logicalOr();
+
+                            // pass over the operand without evaluating it, up to the next && or || or the end of the enclosing expression
+                            int level = 0;
+                            while (!_token.IsEndOfStatement && !_token.IsEndOfScript && (level > 0 || _token.TokenType != Internal.TokenTypeEnum.Operator
+                                    || !(_token.TokenString == "&&" || _token.TokenString == "||" || _token.TokenString == ")" || _token.TokenString == "]" || _token.TokenString == ","))) {
+                                if (_token.TokenType == Internal.TokenTypeEnum.Operator && (_token.TokenString == "(" || _token.TokenString == "["))
+                                    level++;
+                                else if (_token.TokenType == Internal.TokenTypeEnum.Operator && (_token.TokenString == ")" || _token.TokenString == "]"))
+                                    level--;
+                                GetToken();
+                            }
                         }
 
                         break;
                     }
-
-                    leftIsBool = true;
                 } else {
                     throw new ScriptEvaluatorException("Operator '&&' cannot be applied to operands of type '" + left.ScriptObj.TypeName + "'", operatorToken.Position, _parser.IdentifyScriptPosition(operatorToken.Position));
                 }

@@ -861,8 +861,7 @@ namespace ZenvoLia
                   {
                     if ((paraminfo[y].ParameterType == typeof(ScriptObject) ||
                         paraminfo[y].ParameterType == typeof(IScriptObject)) &&
-                       (argsArray[y].GetType() == typeof(ScriptObject) ||
-                        argsArray[y].GetType() == typeof(IScriptObject)))
+                       paraminfo[y].ParameterType.IsInstanceOfType(argsArray[y]))
                     {
                       # region Note
                       // note: Since interface types can support multiple inheritance their are cases where we will not be

@@ -412,6 +412,23 @@ namespace ZenvoLia
         private Dictionary<string, ScriptObjectPropertyInfo > _scriptObjectPropertiesCache;
 
         /// <summary>
+        /// Constructor
+        /// </summary>
+        protected ScriptMarshalByRefObject ()
+        {
+        }
+
+        /// <summary>
+        /// Restores the fields that GetObjectData stored; the deserialization constructor of a derived class calls it
+        /// </summary>
+        /// <param name="info">serialization data</param>
+        /// <param name="context">serialization context</param>
+        protected ScriptMarshalByRefObject ( SerializationInfo info, StreamingContext context )
+        {
+            FormatterServices.PopulateObjectMembers ( this, FormatterServices.GetSerializableMembers ( GetType (), context ), (object []) info.GetValue ( "o", typeof ( object [] ) ) );
+        }
+
+        /// <summary>
         /// The type of this object
         /// </summary>
         public virtual string TypeName
@@ -697,13 +714,13 @@ namespace ZenvoLia
 
 
         /// <summary>
-        /// Adds this object to the serialization data
+        /// Adds the serializable fields of this object to the serialization data
         /// </summary>
         /// <param name="info">serialization data</param>
         /// <param name="context">serialization context</param>
         public void GetObjectData ( SerializationInfo info, StreamingContext context )
         {
-            info.AddValue("o", this, this.GetType());
+            info.AddValue("o", FormatterServices.GetObjectData ( this, FormatterServices.GetSerializableMembers ( GetType (), context ) ) );
         }
     }
 }

@@ -24,6 +24,19 @@ namespace ZenvoLia.Tests
 
         [ScriptObjectProperty("Step", "The step of every counter.")]
         public static ScriptNumber Step { get { return _step; } set { _step = value; } }
+
+        [ScriptObjectMethod("Either", "The first value that is set.")]
+        public static IScriptObject Either(IScriptObject first, IScriptObject second) { return first ?? second; }
+    }
+
+    // a host type that keeps its state through the base class's serialization
+    [Serializable]
+    public class Tally : ScriptMarshalByRefObject
+    {
+        int _count;
+        public Tally(int count) { _count = count; }
+        protected Tally(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base(info, context) { }
+        public override string ToPrimitiveString() { return _count.ToString(); }
     }
 
     // lives in a second AppDomain, whose leases expire after a second
@@ -52,8 +65,8 @@ namespace ZenvoLia.Tests
             types.Add(typeof(ScriptCounter), "Counter");
             types.Add(typeof(ScriptCounter).Assembly, typeof(ScriptCounter).FullName, "Counter2");
             types.Add(typeof(ScriptCounter), "String");
-            IScriptObject result = ScriptEvaluator.EvaluateNow("c = new Counter(5); c.Next(); Counter.Step = 3; n = c.Next(); n + Counter.Twice(Counter.Step) + new Counter2(0).Next() + new String(\"ab\").Length;", null, null, types);
-            Assert.Equal(9 + 6 + 3 + 2, result.ToPrimitiveDouble());
+            IScriptObject result = ScriptEvaluator.EvaluateNow("c = new Counter(5); c.Next(); Counter.Step = 3; n = c.Next(); n + Counter.Twice(Counter.Step) + new Counter2(0).Next() + new String(\"ab\").Length + Counter.Either(null, 4);", null, null, types);
+            Assert.Equal(9 + 6 + 3 + 2 + 4, result.ToPrimitiveDouble());
             ScriptCounter.Step = new ScriptNumber(1);
             Assert.Contains("'Counter.Nope' is not defined", Assert.Throws<ScriptEvaluatorException>(() => ScriptEvaluator.EvaluateNow("Counter.Nope = 1;", types)).Message);
             Assert.Contains("'Counter' does not exist", Fails("new Counter(1);"));
@@ -72,6 +85,17 @@ namespace ZenvoLia.Tests
             Assert.Equal(new[] { "1=7", "6=z", "0=True" }, calls);
             Assert.Contains("read only", Fails("fixed[0] = 5;", v));
             Assert.Contains("outside the range of 0 to 2", Fails("numbers[3] = 5;", v));
+            v["fixedValues"] = new ScriptArrayMarshalByValue(new double[] { 1, 2, 3 }, 0, false);
+            foreach (string change in new[] { "Add(4)", "Insert(0, 4)", "Remove({0}[0])", "RemoveAt(0)", "Clear()" })
+            {
+                foreach (string name in new[] { "fixed", "fixedValues" })
+                {
+                    Assert.Contains("read only", Fails(name + "." + string.Format(change, name) + ";", v));
+                    Assert.Equal("1,2,3", v[name].ToPrimitiveString());
+                }
+            }
+            v["list"] = new ScriptArrayMarshalByReference();
+            Assert.Equal("1,9,2,7|4", Run("list.Add(1); list.Add(2); list.Insert(1, 9); list.Insert(3, 7); list.Remove(5); list + \"|\" + list.Length;", v).ToPrimitiveString());
         }
 
         [Fact]
@@ -107,12 +131,19 @@ namespace ZenvoLia.Tests
             public ScriptNumber Level { get { return new ScriptNumber(); } }
         }
 
+        public class EscapedEditor : ScriptObject
+        {
+            [ScriptObjectProperty("Level", "", "{{NAME}} is {VALUE|1}", "{{")]
+            public ScriptNumber Level { get { return new ScriptNumber(); } }
+        }
+
         [Fact]
         public void DisplayTextsAndScriptBuilderTexts()
         {
             ScriptObjectPropertyAttribute names = ScriptObject.GetScriptObjectProperties(typeof(Editor))["Names"].Attribute;
             Assert.Equal(new[] { null, "a", "b" }, names.GetDisplayTextArray(new Editor()));
             Assert.Contains("VALUE macro must have 2 parameters", Assert.Throws<FormatException>(() => ScriptObjectPropertyAttribute.ValidateScriptBuilderTexts(typeof(Editor))).Message);
+            ScriptObjectPropertyAttribute.ValidateScriptBuilderTexts(typeof(EscapedEditor));
         }
 
         [Fact]
@@ -145,6 +176,11 @@ namespace ZenvoLia.Tests
             Assert.Equal(1, dictionaryCopy.Get("k").ToPrimitiveDouble());
             Assert.True(((ScriptRegEx)ScriptObject.Clone(objects[10])).IsCaseInsensitive);
             Assert.Equal("boom", ((ScriptException)ScriptObject.Clone(objects[11])).Message.ToPrimitiveString());
+            Assert.Equal("7", ((IScriptObject)ScriptObject.Clone(new Tally(7))).ToPrimitiveString());
+            ScriptVariableCollection v = new ScriptVariableCollection();
+            v["values"] = (IScriptObject)ScriptObject.Clone(new ScriptArrayMarshalByValue());
+            v["references"] = (IScriptObject)ScriptObject.Clone(new ScriptArrayMarshalByReference());
+            Assert.Equal(7, Run("values[2] = 1; references[3] = 1; values.Length + references.Length;", v).ToPrimitiveDouble());
 
             Assert.Equal(3, ScriptObject.FromPrimitiveType(3).ToPrimitiveDouble());
             Assert.IsType<ScriptTimeSpan>(ScriptObject.FromPrimitiveType(TimeSpan.Zero));

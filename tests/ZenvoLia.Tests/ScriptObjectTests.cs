@@ -45,6 +45,7 @@ namespace ZenvoLia.Tests
             Assert.Equal(5, number("x = new DateTime(2024, 3, 15) + TimeSpan.FromHours(5); x.Hour;"));
             Assert.Equal(90, number("x = TimeSpan.FromHours(1) + TimeSpan.FromMinutes(30); x.TotalMinutes;"));
             Assert.True(Run("new DateTime(2024, 3, 15) < DateTime.Now && DateTime.Today.Hour == 0;").ToPrimitiveBoolean());
+            Assert.Equal("1.00:05:00", text("new TimeSpan(1, 0, 5, 0).ToString();"));
             Assert.Equal("3730|3720|-3723|3723|1:02:03", text("ts = new TimeSpan(1, 2, 3); ts.Add(TimeSpan.FromSeconds(7)).TotalSeconds + \"|\" + ts.Subtract(TimeSpan.FromSeconds(3)).TotalSeconds + \"|\" + ts.Negate().TotalSeconds + \"|\" + ts.Negate().Duration().TotalSeconds + \"|\" + ts.ToString();"));
         }
 
@@ -63,6 +64,8 @@ namespace ZenvoLia.Tests
             ScriptVariableCollection v = new ScriptVariableCollection();
             v["b"] = new ScriptByteArray(new byte[] { 1, 2, 3 });
             Assert.Equal("52-89-DF-73-7D-F5-73-26-FC-DD-22-59-7A-FB-1F-AC", Run("b.Hash;", v).ToPrimitiveString().ToUpper());
+            string hashes = new ScriptByteArray(new byte[2]).PrimitiveDataHash + "|" + new ScriptByteArray(new byte[] { 0, 200, 0 }).PrimitiveDataHash + "|" + new ScriptByteArray(new byte[] { 0, 200 }).PrimitiveDataHash;
+            Assert.Equal(hashes, text("c = new ByteArray(2); s = c.Hash + \"|\"; c.Length = 3; c.SetValue(200, 1); s = s + c.Hash + \"|\"; c.Length = 2; s + c.Hash;"));
         }
 
         [Fact]
@@ -71,6 +74,7 @@ namespace ZenvoLia.Tests
             Assert.Equal("3|5|first|v2|true", text("d = new Dictionary(); d.Add(\"k\", 5); d.Add(\"v2\"); d.Insert(0, \"first\", 1); d.Count + \"|\" + d.Get(\"K\") + \"|\" + d.GetKey(0) + \"|\" + d.Get(2) + \"|\" + d.Contains(\"first\");"));
             Assert.Equal("1|0", text("d = new Dictionary(); d.Add(\"a\", 1); d.Add(\"b\", 2); d.Remove(\"a\"); d.RemoveAt(0); d.Add(\"c\", 3); s = d.Count + \"|\"; d.Clear(); s + d.Count;"));
             Assert.Null(Run("d = new Dictionary(); d.Get(\"unknown\");"));
+            Assert.Equal("2|x|x", text("d = new Dictionary(); d.Add(\"x\"); d.Add(\"x\"); d.Count + \"|\" + d.Get(0) + \"|\" + d.Get(1);"));
         }
 
         [Fact]
@@ -140,7 +144,7 @@ namespace ZenvoLia.Tests
             Assert.Equal("5x4", Run("i = new Image(path); i.Width + \"x\" + i.Height;", v).ToPrimitiveString());
             Assert.Equal("3x2", Run("i = new Image(3, 2); i.Width + \"x\" + i.Height;", v).ToPrimitiveString());
             Assert.True(Run("new Image(3, 2).Length > 0;", v).ToPrimitiveBoolean());
-            Assert.Equal(47, Run("hosted.Hash.Length;", v).ToPrimitiveDouble());
+            Assert.Equal("47|47|47", Run("hosted.Hash.Length + \"|\" + new Image(path).Hash.Length + \"|\" + new Image(3, 2).Hash.Length;", v).ToPrimitiveString());
             Assert.Contains("constructor of 'Image'", Fails("new Image(\"/no/such/file.png\");", v));
             File.Delete(path);
         }

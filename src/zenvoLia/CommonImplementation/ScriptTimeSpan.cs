@@ -54,7 +54,7 @@ namespace ZenvoLia {
 			if (_timeSpan.Days != 0) {
 				result += Math.Abs(_timeSpan.Days) + ".";
 			}
-			if (_timeSpan.Hours != 0) {
+			if (_timeSpan.Hours != 0 || result.Length > 0) {
 				if (result.Length > 0) {
 					result += Math.Abs(_timeSpan.Hours).ToString("00") + ":";
 				} else {

@@ -63,7 +63,7 @@ namespace ZenvoLia
 	    [ScriptObjectMethod("Add value", "Adds an entry with the specified value into the dictionary with the lowest available index.")]
 		public void Add(ScriptString value)
 		{
-			_dictionary.Add(((string)value).GetHashCode().ToString(), value);
+			_dictionary.Add(Guid.NewGuid().ToString(), value);
 		}
 
 	    [ScriptObjectMethodParameter("value", "The value of the entry to add.")]

@@ -28,6 +28,7 @@ namespace ZenvoLia
 					_size = bmp.Size;
 				}
 			}
+			_hash = BitConverter.ToString(HashAlgorithm.Create("MD5").ComputeHash(_imageFileBytes));
 		}
 
         [ScriptObjectConstructorParameter("FilePath", "The path to the image file.")]
@@ -43,6 +44,7 @@ namespace ZenvoLia
 					_size = bmp.Size;
 				}
 			}
+			_hash = BitConverter.ToString(HashAlgorithm.Create("MD5").ComputeHash(_imageFileBytes));
 		}
 
 		public ScriptImage(byte[] imageFileBytes)
