@@ -377,6 +377,7 @@ namespace ZenvoLia
         [ScriptObjectMethodParameter("Value", "The item to locate in the array.")]
         public ScriptBoolean Contains(IScriptObject value)
         {
+            if (this.PrimitiveLength == 0) return ScriptBoolean.False;
             object primitiveValue = value.ToPrimitiveObject();
             for (int n = this._lowestIndex; n <= this._highestIndex; n++)
             {
@@ -394,6 +395,7 @@ namespace ZenvoLia
         [ScriptObjectMethodParameter("Value", "The item to locate in the array.")]
         public ScriptNumber IndexOf(IScriptObject value)
         {
+            if (this.PrimitiveLength == 0) return new ScriptNumber(-1);
             object primitiveValue = value.ToPrimitiveObject();
             for (int n = this._lowestIndex; n <= this._highestIndex; n++)
             {

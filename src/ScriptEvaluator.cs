@@ -740,6 +740,12 @@ namespace ZenvoLia
                 Internal.Token firstTokenInOp = left;
                 GetToken();
 
+                // short-circuit
+                if (left.ScriptObj is ScriptBoolean && ((ScriptBoolean)left.ScriptObj).ToPrimitiveBoolean()) {
+                    skipOperand(false);
+                    continue;
+                }
+
                 Internal.Token right = logicalAnd();
                 ensureDefinedIfTokenIsIdentifier(right);
 
@@ -758,6 +764,19 @@ namespace ZenvoLia
             return left;
         }
 
+        void skipOperand(bool toNextAnd) {
+            // pass over an operand without evaluating it, up to the next || (or &&) or the end of the enclosing expression
+            int level = 0;
+            while (!_token.IsEndOfStatement && !_token.IsEndOfScript && (level > 0 || _token.TokenType != Internal.TokenTypeEnum.Operator
+                    || !((toNextAnd && _token.TokenString == "&&") || _token.TokenString == "||" || _token.TokenString == ")" || _token.TokenString == "]" || _token.TokenString == ","))) {
+                if (_token.TokenType == Internal.TokenTypeEnum.Operator && (_token.TokenString == "(" || _token.TokenString == "["))
+                    level++;
+                else if (_token.TokenType == Internal.TokenTypeEnum.Operator && (_token.TokenString == ")" || _token.TokenString == "]"))
+                    level--;
+                GetToken();
+            }
+        }
+
         Internal.Token logicalAnd() {
             Internal.Token left = bitwiseInclusiveOr();
 
@@ -773,17 +792,7 @@ namespace ZenvoLia
                     if (!((ScriptBoolean)left.ScriptObj).ToPrimitiveBoolean()) {
                         while (_token.TokenType == Internal.TokenTypeEnum.Operator && _token.TokenString == "&&") {
                             GetToken();
-
-                            // pass over the operand without evaluating it, up to the next && or || or the end of the enclosing expression
-                            int level = 0;
-                            while (!_token.IsEndOfStatement && !_token.IsEndOfScript && (level > 0 || _token.TokenType != Internal.TokenTypeEnum.Operator
-                                    || !(_token.TokenString == "&&" || _token.TokenString == "||" || _token.TokenString == ")" || _token.TokenString == "]" || _token.TokenString == ","))) {
-                                if (_token.TokenType == Internal.TokenTypeEnum.Operator && (_token.TokenString == "(" || _token.TokenString == "["))
-                                    level++;
-                                else if (_token.TokenType == Internal.TokenTypeEnum.Operator && (_token.TokenString == ")" || _token.TokenString == "]"))
-                                    level--;
-                                GetToken();
-                            }
+                            skipOperand(true);
                         }
 
                         break;

@@ -28,6 +28,7 @@ namespace ZenvoLia.Tests
             Assert.True(Run("3 <= 3 && 2 > 1 || false;").ToPrimitiveBoolean());
             Assert.False(Run("a = new Array(); a.Length > 0 && a[0] > 1;").ToPrimitiveBoolean());
             Assert.True(Run("false && y || true;").ToPrimitiveBoolean());
+            Assert.True(Run("a = new Array(); a.Length == 0 || a[0] > 1;").ToPrimitiveBoolean());
             Assert.True(Run("\"abc\" < \"abd\";").ToPrimitiveBoolean());
             Assert.True(Run("s=null; return (s==null);").ToPrimitiveBoolean());
             Assert.False(Run("a1=null; a2=5; return (a1==a2);").ToPrimitiveBoolean());

@@ -54,6 +54,7 @@ namespace ZenvoLia.Tests
         {
             Assert.Equal("4,1,3,3", text("a = new Array(); a[3] = \"x\"; r = new Array(); r.Add(a.Length); r.Add(a.BoundsLength); r.Add(a.LowestIndex); r.Add(a.HighestIndex); r;"));
             Assert.Equal("1,9,2|true|2", text("a = new Array(); a.Add(1); a.Add(2); a.Insert(1, 9); a + \"|\" + a.Contains(9) + \"|\" + a.IndexOf(2);"));
+            Assert.Equal("false|-1", text("a = new Array(); a.Contains(1) + \"|\" + a.IndexOf(1);"));
             Assert.Equal("1,2|2|0", text("a = new Array(); a.Add(1); a.Add(9); a.Add(2); a.Remove(a[1]); s = a + \"|\"; a.RemoveAt(0); s = s + a + \"|\"; a.Clear(); s + a.Length;"));
         }
 
