@@ -1517,7 +1517,7 @@ namespace ZenvoLia
                         throw new ScriptEvaluatorException("Missing '{' after 'catch' statement.", _token.Position, _parser.IdentifyScriptPosition(_token.Position));
                     }
 
-                    if (tryException != null && !(tryException is Internal.ScriptEvalutatorJumpStatementException)) {
+                    if (tryException != null && !(tryException is Internal.ScriptEvaluatorJumpStatementException)) {
                         IScriptObject origException = null;
                         bool origExceptionExists = false;
                         if (_variables.Contains(exceptionVariable)) {
@@ -1566,7 +1566,7 @@ namespace ZenvoLia
                     throw catchException;
                 }
 
-                if (tryException is Internal.ScriptEvalutatorJumpStatementException) {
+                if (tryException is Internal.ScriptEvaluatorJumpStatementException) {
                     throw tryException;
                 }
 

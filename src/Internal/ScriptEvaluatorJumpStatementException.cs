@@ -3,17 +3,17 @@ using ZenvoLia.Collections;
 
 namespace ZenvoLia.Internal
 {
-	internal class ScriptEvalutatorJumpStatementException : Exception
+	internal class ScriptEvaluatorJumpStatementException : Exception
 	{
 		public readonly ScriptPosition Position;
 
-		public ScriptEvalutatorJumpStatementException(ScriptPosition position)
+		public ScriptEvaluatorJumpStatementException(ScriptPosition position)
 		{
 			this.Position = position;
 		}
 	}
 
-	internal class ScriptEvaluatorGotoStatementException : ScriptEvalutatorJumpStatementException
+	internal class ScriptEvaluatorGotoStatementException : ScriptEvaluatorJumpStatementException
 	{
 		public readonly string GotoLabel;
 		
@@ -24,7 +24,7 @@ namespace ZenvoLia.Internal
 		}
 	}
 
-	internal class ScriptEvaluatorBreakStatementException : ScriptEvalutatorJumpStatementException
+	internal class ScriptEvaluatorBreakStatementException : ScriptEvaluatorJumpStatementException
 	{
 		public ScriptEvaluatorBreakStatementException(ScriptPosition position)
 			: base(position)
@@ -32,7 +32,7 @@ namespace ZenvoLia.Internal
 		}
 	}
 
-	internal class ScriptEvaluatorContinueStatementException : ScriptEvalutatorJumpStatementException
+	internal class ScriptEvaluatorContinueStatementException : ScriptEvaluatorJumpStatementException
 	{
 		public ScriptEvaluatorContinueStatementException(ScriptPosition position)
 			: base(position)
@@ -40,7 +40,7 @@ namespace ZenvoLia.Internal
 		}
 	}
 
-	internal class ScriptEvaluatorReturnStatementException : ScriptEvalutatorJumpStatementException
+	internal class ScriptEvaluatorReturnStatementException : ScriptEvaluatorJumpStatementException
 	{
 		public readonly IScriptObject ReturnValue;
 
@@ -52,7 +52,7 @@ namespace ZenvoLia.Internal
 
 	}
 
-	internal class ScriptEvaluatorEndStatementException : ScriptEvalutatorJumpStatementException
+	internal class ScriptEvaluatorEndStatementException : ScriptEvaluatorJumpStatementException
 	{
 		public ScriptEvaluatorEndStatementException(ScriptPosition position)
 			: base(position)
