@@ -134,7 +134,7 @@ namespace ZenvoLia
 		[ScriptObjectMethodParameter( "Index", "The index." )]
 		public void SetValue( ScriptNumber value, ScriptNumber index )
 		{
-			if ( (int)value < 0 || (int)value > 255 )
+			if ( (int)value < 0 || (int)value > byte.MaxValue )
 				throw new ArgumentOutOfRangeException( "value", "The value must be from 0 to 255." );
 				
 			_data.SetValue( (byte)(int)value, (int)index );

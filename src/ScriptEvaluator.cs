@@ -228,8 +228,7 @@ namespace ZenvoLia
         internal IScriptObject Evaluate(Internal.ScriptParser parser, ScriptVariableCollection variables, GlobalFunctionEvaluatorDelegate globalFunctionEvaluator, ScriptObjectTypeInfoCollection objectInfos, Internal.ScriptFunctionInfoCollection scriptFunctionInfos) {
             try {
                 ScriptObjectTypeInfoCollection combinedObjectInfos = combineObjectInfos(objectInfos);
-                IScriptObject result = evaluate(parser, variables, globalFunctionEvaluator, combinedObjectInfos, scriptFunctionInfos);
-                return result;
+                return evaluate(parser, variables, globalFunctionEvaluator, combinedObjectInfos, scriptFunctionInfos);
             } catch (Internal.ScriptEvaluatorEndStatementException) {
                 return null;
             }

@@ -119,7 +119,7 @@ namespace ZenvoLia {
 		/// </summary>
 		/// <returns></returns>
 		public override object ToPrimitiveObject() {
-			return (object)(double)_number;
+			return _number;
 		}
 
 		/// <summary>

@@ -695,10 +695,7 @@ namespace ZenvoLia
 
         public override object InitializeLifetimeService ()
         {
-            System.Runtime.Remoting.Lifetime.ILease result = (System.Runtime.Remoting.Lifetime.ILease ) base.InitializeLifetimeService ();
-            
-
-            return ( result );
+            return ( base.InitializeLifetimeService () );
         }
 
 

@@ -41,8 +41,7 @@ namespace ZenvoLia
     {
       try
       {
-        byte[] serializeData = o.Serialize();
-        return ScriptObject.Deserialize(serializeData);
+        return ScriptObject.Deserialize(o.Serialize());
       }
       catch (Exception ex)
       {
@@ -91,8 +90,7 @@ namespace ZenvoLia
       }
 
 
-      byte[] serializeData = ((ISerialize)o).Serialize();
-      return ScriptObject.Deserialize(serializeData);
+      return ScriptObject.Deserialize(o.Serialize());
     }
 
 
@@ -284,8 +282,7 @@ namespace ZenvoLia
     {
       get
       {
-        Type t = this.GetType();
-        return GetScriptObjectConstructors(t);
+        return GetScriptObjectConstructors(this.GetType());
       }
     }
 
@@ -317,8 +314,7 @@ namespace ZenvoLia
       ConstructorInfo[] infos = type.GetConstructors(BindingFlags.Instance | BindingFlags.Public);
       for (int infosx = 0; infosx < infos.Length; infosx++)
       {
-        object[] objAttributes = infos[infosx].GetCustomAttributes(typeof(ScriptObjectConstructorAttribute), false);
-        ScriptObjectConstructorAttribute[] attributes = (ScriptObjectConstructorAttribute[])objAttributes;
+        ScriptObjectConstructorAttribute[] attributes = (ScriptObjectConstructorAttribute[])infos[infosx].GetCustomAttributes(typeof(ScriptObjectConstructorAttribute), false);
 
         if (attributes.Length > 0)
         {
@@ -376,9 +372,7 @@ namespace ZenvoLia
     {
       get
       {
-        Type t = this.GetType();
-
-        return GetScriptObjectDescription(t);
+        return GetScriptObjectDescription(this.GetType());
       }
     }
 
@@ -424,9 +418,7 @@ namespace ZenvoLia
     {
       get
       {
-        Type t = this.GetType();
-
-        return GetScriptObjectDisplayName(t);
+        return GetScriptObjectDisplayName(this.GetType());
       }
     }
 
@@ -471,9 +463,7 @@ namespace ZenvoLia
     {
       get
       {
-        Type t = this.GetType();
-
-        return GetScriptObjectMethods(t);
+        return GetScriptObjectMethods(this.GetType());
       }
     }
 
@@ -507,9 +497,7 @@ namespace ZenvoLia
       {
         if (typeof(IScriptObject).IsAssignableFrom(infos[infosx].ReturnType) || infos[infosx].ReturnType == typeof(void))
         {
-          object[] objAttributes = infos[infosx].GetCustomAttributes(typeof(ScriptObjectMethodAttribute), false);
-
-          ScriptObjectMethodAttribute[] attributes = (ScriptObjectMethodAttribute[])objAttributes;
+          ScriptObjectMethodAttribute[] attributes = (ScriptObjectMethodAttribute[])infos[infosx].GetCustomAttributes(typeof(ScriptObjectMethodAttribute), false);
           ObsoleteAttribute[] obsoleteAttributes = (ObsoleteAttribute[])infos[infosx].GetCustomAttributes(typeof(ObsoleteAttribute), false);
 
           if (attributes.Length > 0)
@@ -591,9 +579,7 @@ namespace ZenvoLia
     {
       get
       {
-        Type t = this.GetType();
-
-        return GetScriptObjectProperties(t);
+        return GetScriptObjectProperties(this.GetType());
       }
     }
 
@@ -627,9 +613,7 @@ namespace ZenvoLia
       {
         if (typeof(IScriptObject).IsAssignableFrom(infos[infosx].PropertyType))
         {
-          object[] objAttributes = infos[infosx].GetCustomAttributes(typeof(ScriptObjectPropertyAttribute), false);
-
-          ScriptObjectPropertyAttribute[] attributes = (ScriptObjectPropertyAttribute[])objAttributes;
+          ScriptObjectPropertyAttribute[] attributes = (ScriptObjectPropertyAttribute[])infos[infosx].GetCustomAttributes(typeof(ScriptObjectPropertyAttribute), false);
           ObsoleteAttribute[] obsoleteAttributes = (ObsoleteAttribute[])infos[infosx].GetCustomAttributes(typeof(ObsoleteAttribute), false);
 
           if (attributes.Length > 0)
@@ -716,8 +700,7 @@ namespace ZenvoLia
       IFormatter formatter = new BinaryFormatter();
       using (MemoryStream mem = new MemoryStream(serializedObjectData))
       {
-        object o = formatter.Deserialize(mem);
-        return ((IScriptObject)o);
+        return (IScriptObject)formatter.Deserialize(mem);
       }
     }
 

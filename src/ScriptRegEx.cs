@@ -110,8 +110,7 @@ namespace ZenvoLia
 		public IScriptArray Split(ScriptString input, ScriptNumber count, ScriptNumber startAt)
 		{
 			var collectionOfStrings = _regEx.Split((string)input, (int)count, (int)startAt);
-			ScriptArrayMarshalByValue arrValues = new ScriptArrayMarshalByValue(collectionOfStrings.Select(s => (IScriptObject)new ScriptString(s)), true, true);
-			return arrValues;
+			return new ScriptArrayMarshalByValue(collectionOfStrings.Select(s => new ScriptString(s)), true, true);
 		}
 
 		/// <summary>
@@ -125,8 +124,7 @@ namespace ZenvoLia
 		public static IScriptArray Split(ScriptString input, ScriptString pattern)
 		{
 			var collectionOfStrings = Regex.Split((string)input, (string)pattern);
-			ScriptArrayMarshalByValue arrValues = new ScriptArrayMarshalByValue(collectionOfStrings.Select(s => (IScriptObject)new ScriptString(s)), true, true);
-			return arrValues;
+			return new ScriptArrayMarshalByValue(collectionOfStrings.Select(s => new ScriptString(s)), true, true);
 		}
 
 		/// <summary>
@@ -145,7 +143,7 @@ namespace ZenvoLia
 		/// Gets a value indicating whether the regular expression ignores case.
 		/// </summary>
 		[ScriptObjectProperty("Is Case-Insensitive", "Gets a value indicating whether the regular expression searches from right to left.")]
-		public ScriptBoolean IsCaseInsensitive { get { bool isi = (_regEx.Options & RegexOptions.IgnoreCase) != 0; return new ScriptBoolean(isi); } }
+		public ScriptBoolean IsCaseInsensitive { get { return new ScriptBoolean((_regEx.Options & RegexOptions.IgnoreCase) != 0); } }
 
 		/// <summary>
 		/// Searches the specified input string for all occurrence of the regular expression specified in the Regex constructor.
