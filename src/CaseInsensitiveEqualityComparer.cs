@@ -13,7 +13,7 @@ namespace ZenvoLia {
 		}
 
 		int IEqualityComparer.GetHashCode(Object obj) {
-			return ((string)obj).ToLower().GetHashCode();
+			return StringComparer.OrdinalIgnoreCase.GetHashCode((string)obj);
 		}
 	}
 }

@@ -797,6 +797,8 @@ namespace ZenvoLia
 			}
 			else
 			{
+				if ( index < _lowestIndex )
+					_lowestIndex--;
 				_highestIndex--;
 			}
 		}

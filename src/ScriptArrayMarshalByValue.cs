@@ -469,13 +469,17 @@ namespace ZenvoLia
                 throw new Exception("The array elements are read only.");
             }
             this._list.RemoveAt(index);
-            if (_highestIndex == _lowestIndex)
+            if (_highestIndex == _lowestIndex && index == _lowestIndex)
             {
                 _highestIndex = -1;
                 _lowestIndex = -1;
             }
             else
             {
+                if (index < _lowestIndex)
+                {
+                    _lowestIndex--;
+                }
                 _highestIndex--;
             }
         }

@@ -42,9 +42,11 @@ namespace ZenvoLia
 
 			if ( data != null && data.Length > 0 )
 			{
-				System.Security.Cryptography.HashAlgorithm md5 = System.Security.Cryptography.HashAlgorithm.Create( "MD5" );
-				byte[] hash = md5.ComputeHash( data );
-				_hash = BitConverter.ToString( hash );
+				using ( System.Security.Cryptography.HashAlgorithm md5 = System.Security.Cryptography.HashAlgorithm.Create( "MD5" ) )
+				{
+					byte[] hash = md5.ComputeHash( data );
+					_hash = BitConverter.ToString( hash );
+				}
 			}
 			else
 			{

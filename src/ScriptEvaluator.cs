@@ -802,7 +802,7 @@ namespace ZenvoLia
 
                 GetToken();
 
-                Internal.Token right = bitwiseAnd();
+                Internal.Token right = bitwiseInclusiveOr();
                 ensureDefinedIfTokenIsIdentifier(right);
 
                 if (left.ScriptObj is ScriptBoolean && right.ScriptObj is ScriptBoolean) {
@@ -1425,7 +1425,7 @@ namespace ZenvoLia
         Internal.Token newKeyword() {
             Internal.Token firstToken = tryKeyword();
 
-            if (firstToken.TokenType == Internal.TokenTypeEnum.Keyword && firstToken.TokenString.ToUpper() == "NEW") {
+            if (firstToken.TokenType == Internal.TokenTypeEnum.Keyword && firstToken.TokenString.ToUpperInvariant() == "NEW") {
                 Internal.Token keyword = firstToken;
                 Internal.Token typeName = _token;
 
@@ -1469,7 +1469,7 @@ namespace ZenvoLia
         Internal.Token tryKeyword() {
             Internal.Token firstToken = ifKeyword();
 
-            if (firstToken.TokenType == Internal.TokenTypeEnum.Keyword && firstToken.TokenString.ToUpper() == "TRY") {
+            if (firstToken.TokenType == Internal.TokenTypeEnum.Keyword && firstToken.TokenString.ToUpperInvariant() == "TRY") {
                 if (_token.TokenType != Internal.TokenTypeEnum.Operator || _token.TokenString != "{") {
                     throw new ScriptEvaluatorException("Missing '{' after 'try'.", _token.Position, _parser.IdentifyScriptPosition(_token.Position));
                 }
@@ -1491,7 +1491,7 @@ namespace ZenvoLia
                 bool finallyFound = false;
 
                 Internal.Token nextToken = _parser.PeekToken();
-                if (nextToken.TokenType == Internal.TokenTypeEnum.Keyword && nextToken.TokenString.ToUpper() == "CATCH") {
+                if (nextToken.TokenType == Internal.TokenTypeEnum.Keyword && nextToken.TokenString.ToUpperInvariant() == "CATCH") {
                     catchFound = true;
 
                     GetToken();
@@ -1546,7 +1546,7 @@ namespace ZenvoLia
                 }
 
                 nextToken = _parser.PeekToken();
-                if (nextToken.TokenType == Internal.TokenTypeEnum.Keyword && nextToken.TokenString.ToUpper() == "FINALLY") {
+                if (nextToken.TokenType == Internal.TokenTypeEnum.Keyword && nextToken.TokenString.ToUpperInvariant() == "FINALLY") {
                     finallyFound = true;
 
                     GetToken();
@@ -1582,7 +1582,7 @@ namespace ZenvoLia
         Internal.Token ifKeyword() {
             Internal.Token firstToken = whileKeyword();
 
-            if (firstToken.TokenType == Internal.TokenTypeEnum.Keyword && firstToken.TokenString.ToUpper() == "IF") {
+            if (firstToken.TokenType == Internal.TokenTypeEnum.Keyword && firstToken.TokenString.ToUpperInvariant() == "IF") {
                 if (_token.TokenType == Internal.TokenTypeEnum.Operator && _token.TokenString == "(") {
 
                     Internal.Token conditionalStatement = variableAssignment();
@@ -1595,7 +1595,7 @@ namespace ZenvoLia
                         firstToken = evaluateBlock();
 
                         Internal.Token nextToken = _parser.PeekToken();
-                        while (nextToken.TokenType == Internal.TokenTypeEnum.Keyword && nextToken.TokenString.ToUpper() == "ELSE") {
+                        while (nextToken.TokenType == Internal.TokenTypeEnum.Keyword && nextToken.TokenString.ToUpperInvariant() == "ELSE") {
                             GetToken();
                             GetToken();
                             skipBlock();
@@ -1608,7 +1608,7 @@ namespace ZenvoLia
                     skipBlock();
 
                     Internal.Token keywordElse = _parser.PeekToken();
-                    if (keywordElse.TokenType == Internal.TokenTypeEnum.Keyword && keywordElse.TokenString.ToUpper() == "ELSE") {
+                    if (keywordElse.TokenType == Internal.TokenTypeEnum.Keyword && keywordElse.TokenString.ToUpperInvariant() == "ELSE") {
                         GetToken();
                         GetToken();
                         firstToken = evaluateBlock();
@@ -1626,7 +1626,7 @@ namespace ZenvoLia
         Internal.Token whileKeyword() {
             Internal.Token firstToken = forKeyword();
 
-            if (firstToken.TokenType == Internal.TokenTypeEnum.Keyword && firstToken.TokenString.ToUpper() == "WHILE") {
+            if (firstToken.TokenType == Internal.TokenTypeEnum.Keyword && firstToken.TokenString.ToUpperInvariant() == "WHILE") {
                 if (_token.TokenType == Internal.TokenTypeEnum.Operator && _token.TokenString == "(") {
 
                     ScriptPosition conditionalPosition = _token.Position;
@@ -1668,7 +1668,7 @@ namespace ZenvoLia
         Internal.Token forKeyword() {
             Internal.Token firstToken = jumpStatementKeyword();
 
-            if (firstToken.TokenType == Internal.TokenTypeEnum.Keyword && firstToken.TokenString.ToUpper() == "FOR") {
+            if (firstToken.TokenType == Internal.TokenTypeEnum.Keyword && firstToken.TokenString.ToUpperInvariant() == "FOR") {
                 if (_token.TokenType == Internal.TokenTypeEnum.Operator && _token.TokenString == "(") {
                     GetToken();
 
@@ -1738,7 +1738,7 @@ namespace ZenvoLia
             Internal.Token firstToken = functionCall();
 
             if (firstToken.TokenType == Internal.TokenTypeEnum.Keyword) {
-                switch (firstToken.TokenString.ToUpper()) {
+                switch (firstToken.TokenString.ToUpperInvariant()) {
                     case "RETURN":
                         if (!_token.IsEndOfStatement) {
                             Internal.Token returnValue = variableAssignment();
@@ -1968,7 +1968,7 @@ namespace ZenvoLia
         ScriptObjectInvokeResult builtInFunctions(string functionname, IScriptObject[] args, ScriptPosition position, out IScriptObject result) {
             result = null;
 
-            switch (functionname.ToUpper()) {
+            switch (functionname.ToUpperInvariant()) {
                 case "STRING":
                     if (args.Length != 1) {
                         return ScriptObjectInvokeResult.WrongNumberOfArguments;

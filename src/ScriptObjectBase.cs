@@ -736,7 +736,7 @@ namespace ZenvoLia
 
     private static string getDefaultMemberName(Type t)
     {
-      object[] attrs = t.GetCustomAttributes(typeof(DefaultMemberAttribute), false);
+      object[] attrs = t.GetCustomAttributes(typeof(DefaultMemberAttribute), true);
       if (attrs.Length == 0)
         return null;
       return ((DefaultMemberAttribute)attrs[0]).MemberName;
@@ -968,6 +968,9 @@ namespace ZenvoLia
         return true;
 
       if (value is DateTime)
+        return true;
+
+      if (value is TimeSpan)
         return true;
 
       if (value is byte[])

@@ -83,11 +83,11 @@ namespace ZenvoLia {
 			if (result == "c") {
 				return new ScriptString(_timeSpan.ToString());
 			}
-			result = result.Replace("d", _timeSpan.Days.ToString());
+			result = System.Text.RegularExpressions.Regex.Replace(result, "d+", _timeSpan.Days.ToString());
 			result = result.Replace("hh", _timeSpan.Hours.ToString());
 			result = result.Replace("mm", _timeSpan.Minutes.ToString());
 			result = result.Replace("ss", _timeSpan.Seconds.ToString());
-			result = result.Replace("fffffff", _timeSpan.Milliseconds.ToString("#######"));
+			result = result.Replace("fffffff", (_timeSpan.Ticks % TimeSpan.TicksPerSecond).ToString("0000000"));
 			string sign = _timeSpan < TimeSpan.Zero ? "-" : "";
 			result = result.Replace("-", sign);
 			return new ScriptString(result);

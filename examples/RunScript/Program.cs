@@ -31,6 +31,11 @@ namespace RunScript
                 Console.Error.WriteLine(ex.Where == null ? ex.Message : ex.Message + " (" + ex.Where + ")");
                 return 1;
             }
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+            {
+                Console.Error.WriteLine(ex.Message);
+                return 1;
+            }
         }
 
         static ScriptObjectInvokeResult print(string functionName, IScriptObject[] parameters, out IScriptObject result)

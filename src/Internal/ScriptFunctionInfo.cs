@@ -47,7 +47,7 @@ namespace ZenvoLia.Internal
 			Token t = parser.GetToken();
 			while (!t.IsEndOfScript)
 			{
-				if (t.TokenType == TokenTypeEnum.Keyword && t.TokenString.ToUpper() == "FUNCTION")
+				if (t.TokenType == TokenTypeEnum.Keyword && t.TokenString.ToUpperInvariant() == "FUNCTION")
 				{
 					Token tkFunction = t;
 					Token tkType = parser.GetToken();

@@ -133,7 +133,7 @@ namespace ZenvoLia.Internal
 					_position++;
 
 				string word = Substring(start, Position);
-				switch (word.ToUpper())
+				switch (word.ToUpperInvariant())
 				{
 					case "TRUE":
 						return new Token(ScriptBoolean.True, TokenTypeEnum.EvaluatedExpression, start, word);
@@ -143,7 +143,7 @@ namespace ZenvoLia.Internal
 						return new Token(null, TokenTypeEnum.EvaluatedExpression, start, word);
 				}
 				// a member name such as the String method End is no keyword
-				if (!_afterDot && Array.IndexOf(_keywords, word.ToUpper()) != -1)
+				if (!_afterDot && Array.IndexOf(_keywords, word.ToUpperInvariant()) != -1)
 					return new Token(null, TokenTypeEnum.Keyword, start, word);
 
 				return new Token(word, null, TokenTypeEnum.Unknown, start, word);

@@ -39,6 +39,9 @@ namespace ZenvoLia.Tests
         public override string ToPrimitiveString() { return _count.ToString(); }
     }
 
+    // a host's array, whose indexer is the base class's
+    public class DriverArray : ScriptArrayMarshalByReference { }
+
     // lives in a second AppDomain, whose leases expire after a second
     public class RemoteHost : ScriptMarshalByRefObject
     {
@@ -95,6 +98,10 @@ namespace ZenvoLia.Tests
                 }
             }
             v["list"] = new ScriptArrayMarshalByReference();
+            v["driver"] = new DriverArray();
+            Assert.Equal(4, Run("driver[0] = 3; driver[0] + 1;", v).ToPrimitiveDouble());
+            v["gaps"] = new ScriptArrayMarshalByReference();
+            Assert.Equal("2|5,6", Run("gaps[3] = 5; gaps[4] = 6; gaps.RemoveAt(0); gaps.LowestIndex + \"|\" + gaps;", v).ToPrimitiveString());
             Assert.Equal("1,9,2,7|4", Run("list.Add(1); list.Add(2); list.Insert(1, 9); list.Insert(3, 7); list.Remove(5); list + \"|\" + list.Length;", v).ToPrimitiveString());
         }
 
@@ -185,6 +192,7 @@ namespace ZenvoLia.Tests
             Assert.Equal(3, ScriptObject.FromPrimitiveType(3).ToPrimitiveDouble());
             Assert.IsType<ScriptTimeSpan>(ScriptObject.FromPrimitiveType(TimeSpan.Zero));
             Assert.True(ScriptObject.IsPrimitiveType(new byte[0]));
+            Assert.True(ScriptObject.IsPrimitiveType(TimeSpan.Zero));
             Assert.False(ScriptObject.IsPrimitiveType(new object()));
             Assert.Throws<ArgumentException>(() => ScriptObject.FromPrimitiveType(new object()));
             Assert.Throws<NotSupportedException>(() => ScriptObject.Clone(ScriptTextFileWriter.CreateText(new ScriptString(System.IO.Path.GetTempFileName()))));

@@ -29,6 +29,7 @@ namespace ZenvoLia.Tests
             Assert.False(Run("a = new Array(); a.Length > 0 && a[0] > 1;").ToPrimitiveBoolean());
             Assert.True(Run("false && y || true;").ToPrimitiveBoolean());
             Assert.True(Run("a = new Array(); a.Length == 0 || a[0] > 1;").ToPrimitiveBoolean());
+            Assert.Contains("Operator '|' cannot be applied to operands of type 'Boolean' and 'Number'", Fails("true && true | 1;"));
             Assert.True(Run("\"abc\" < \"abd\";").ToPrimitiveBoolean());
             Assert.True(Run("s=null; return (s==null);").ToPrimitiveBoolean());
             Assert.False(Run("a1=null; a2=5; return (a1==a2);").ToPrimitiveBoolean());
@@ -58,6 +59,21 @@ namespace ZenvoLia.Tests
             Run("s=0; for (i=0; i<10; i++) { if (i>5) break; s = s + i; } z=0;", v);
             Assert.Equal(15, v["s"].ToPrimitiveDouble());
             Assert.Equal(6, v["i"].ToPrimitiveDouble());
+        }
+
+        [Fact]
+        public void KeywordsAndKeysUnderACultureWithOtherCasingRules()
+        {
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("tr-TR");
+            try
+            {
+                Assert.Equal("3|1", Run("function Number inc(Number n) { return n + 1; } x = 0; while (x < 2) { if (true) x = inc(x); } d = new Dictionary(); d.Add(\"Item\", 1); String(x + 1) + \"|\" + d.Get(\"item\");").ToPrimitiveString());
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

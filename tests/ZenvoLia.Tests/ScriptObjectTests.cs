@@ -47,6 +47,7 @@ namespace ZenvoLia.Tests
             Assert.True(Run("new DateTime(2024, 3, 15) < DateTime.Now && DateTime.Today.Hour == 0;").ToPrimitiveBoolean());
             Assert.Equal("1.00:05:00", text("new TimeSpan(1, 0, 5, 0).ToString();"));
             Assert.Equal("3730|3720|-3723|3723|1:02:03", text("ts = new TimeSpan(1, 2, 3); ts.Add(TimeSpan.FromSeconds(7)).TotalSeconds + \"|\" + ts.Subtract(TimeSpan.FromSeconds(3)).TotalSeconds + \"|\" + ts.Negate().TotalSeconds + \"|\" + ts.Negate().Duration().TotalSeconds + \"|\" + ts.ToString();"));
+            Assert.Equal("1.2:3:4.0050000|0.0:0:0.0000000", text("new TimeSpan(1, 2, 3, 4, 5).ToString(\"dd.hh:mm:ss.fffffff\") + \"|\" + new TimeSpan().ToString(\"d.hh:mm:ss.fffffff\");"));
         }
 
         [Fact]
@@ -55,6 +56,7 @@ namespace ZenvoLia.Tests
             Assert.Equal("4,1,3,3", text("a = new Array(); a[3] = \"x\"; r = new Array(); r.Add(a.Length); r.Add(a.BoundsLength); r.Add(a.LowestIndex); r.Add(a.HighestIndex); r;"));
             Assert.Equal("1,9,2|true|2", text("a = new Array(); a.Add(1); a.Add(2); a.Insert(1, 9); a + \"|\" + a.Contains(9) + \"|\" + a.IndexOf(2);"));
             Assert.Equal("false|-1", text("a = new Array(); a.Contains(1) + \"|\" + a.IndexOf(1);"));
+            Assert.Equal("2|2|x|true", text("a = new Array(); a[3] = \"x\"; a.RemoveAt(0); a.LowestIndex + \"|\" + a.HighestIndex + \"|\" + a + \"|\" + a.Contains(\"x\");"));
             Assert.Equal("1,2|2|0", text("a = new Array(); a.Add(1); a.Add(9); a.Add(2); a.Remove(a[1]); s = a + \"|\"; a.RemoveAt(0); s = s + a + \"|\"; a.Clear(); s + a.Length;"));
         }
 
