@@ -97,11 +97,11 @@ namespace ZenvoLia.Tests
                     Assert.Equal("1,2,3", v[name].ToPrimitiveString());
                 }
             }
-            v["list"] = new ScriptArrayMarshalByReference();
             v["driver"] = new DriverArray();
             Assert.Equal(4, Run("driver[0] = 3; driver[0] + 1;", v).ToPrimitiveDouble());
             v["gaps"] = new ScriptArrayMarshalByReference();
             Assert.Equal("2|5,6", Run("gaps[3] = 5; gaps[4] = 6; gaps.RemoveAt(0); gaps.LowestIndex + \"|\" + gaps;", v).ToPrimitiveString());
+            v["list"] = new ScriptArrayMarshalByReference();
             Assert.Equal("1,9,2,7|4", Run("list.Add(1); list.Add(2); list.Insert(1, 9); list.Insert(3, 7); list.Remove(5); list + \"|\" + list.Length;", v).ToPrimitiveString());
         }
 
